@@ -1,0 +1,8 @@
+/// <summary>
+/// Turning input about the vertical axis, or none.
+/// </summary>
+public enum YawDirection {
+    None,
+    Left,
+    Right
+}
