@@ -22,8 +22,7 @@ public class PlayZone : MonoBehaviour {
         for (int i = 0; i < 100; ++i) {
             var randomDirection = UnityEngine.Random.onUnitSphere;
             var randomDistance = UnityEngine.Random.Range(minRadius, maxRadius);
-            // Candidates are offset from this zone's position, not from the from argument.
-            var candidate = transform.position + randomDirection * (randomDistance);
+            var candidate = from + randomDirection * (randomDistance);
             var isClear = true;
             // Points outside the collider bounds are pulled onto them, so results stay inside the
             // zone.

@@ -32,7 +32,7 @@ static class Util {
     /// Returns default(Item) for empty input or when no value exceeds default(Value), e.g. all
     /// scores 0 or negative for numbers.
     /// </summary>
-    public static Item ArgMax<Item, Value>(IEnumerable<Item> items, Func<Item, Value> map)
+    public static Item ArgMax<Item, Value>(this IEnumerable<Item> items, Func<Item, Value> map)
         where Value : IComparable {
 
         var argMax = default(Item);
