@@ -11,6 +11,7 @@ public static class Scene {
 
     public static void Load () {
         Engine.NewScene();
+        // Statics start afresh, as when Unity enters play.
         HUD.ApplicationHasQuit = false;
 
         var explosion = Engine.Prefab("Explosion").AddComponent<ParticleSystem>();
