@@ -35,6 +35,11 @@ public class InputHandler : MonoBehaviour {
         Submarine.OnSubmarineDestroyed += HandleSubmarineDestroyed;
     }
 
+    void OnDestroy () {
+        Submarine.OnSubmarineCreated -= HandleSubmarineCreated;
+        Submarine.OnSubmarineDestroyed -= HandleSubmarineDestroyed;
+    }
+
     void Update () {
         foreach (var submarine in m_submarines) {
             var control = submarine.Control;

@@ -71,6 +71,8 @@ public class Submarine : MonoBehaviour {
         m_aiZoneDebugColor = Color.clear;
         // Control is created here, so FixedUpdate and InputHandler depend on Start having run.
         Control = new SubmarineControl();
+        // Wander target starts at the current position, so the first AI pass picks a new one.
+        m_aiWanderTarget = transform.position;
         foreach (var weapon in m_weapons) {
             weapon.Reset(m_firingPoints);
         }
@@ -96,11 +98,10 @@ public class Submarine : MonoBehaviour {
             m_team = Team.Enemy;
             m_targeting.PlaySounds = false;
         }
-        // Wander target starts at the current position, so the first AI pass picks a new one.
-        m_aiWanderTarget = transform.position;
 	}
     
     void OnDestroy () {
+        OnSubmarineDestroyed -= HandleSubmarineDestroyed;
         // Skips respawn work during application teardown, when spawning new objects is unwanted.
         if (HUD.ApplicationHasQuit) {
             return;
@@ -116,7 +117,7 @@ public class Submarine : MonoBehaviour {
         }
 
         var explosion = (ParticleSystem)Instantiate(m_explosion, transform.position, transform.rotation);
-        Destroy(explosion, 10);
+        Destroy(explosion.gameObject, 10);
 
         // Team and player flag are copied onto the new sub in the callback, and only then is
         // OnSubmarineCreated raised, so InputHandler sees the flag set.

@@ -50,8 +50,8 @@ public class Targeting : MonoBehaviour {
     void Update () {
         // Destroyed targets never fire OnTriggerExit, so null entries are pruned here.
         m_targets.RemoveAll((Targetable t) => { return t == null; });
-        // Picks the largest squared distance, so the farthest candidate is chosen.
-        var target = m_targets.ArgMax(DistanceSquaredToTarget);
+        // Picks the largest inverse squared distance, so the nearest candidate is chosen.
+        var target = m_targets.ArgMax((Targetable t) => 1 / DistanceSquaredToTarget(t));
         if (target != Target) {
             // The current Target is kept while it stays in range; a switch restarts the lock
             // timer.

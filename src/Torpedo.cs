@@ -15,6 +15,7 @@ public class Torpedo : Projectile {
 
     private float m_speed;
     private float m_timeLeft;
+    private bool m_exploded;
     private ParticleSystem m_particles;
 
     public ParticleSystem m_explosionParticles;
@@ -35,6 +36,10 @@ public class Torpedo : Projectile {
     }
 
     private void Explode() {
+        if (m_exploded) {
+            return;
+        }
+        m_exploded = true;
         if (m_particles != null) {
             // Detaching the trail lets it outlive the torpedo and fade out instead of vanishing
             // with it.
@@ -44,7 +49,7 @@ public class Torpedo : Projectile {
         }
 
         // Destroy takes effect at the end of the frame, so the explosion spawn and sound below
-        // still run.
+        // still run; the sound plays at a point of its own, so it outlives the torpedo.
         Destroy(this.gameObject);
 
         if (m_explosionParticles != null) {
@@ -52,7 +57,7 @@ public class Torpedo : Projectile {
             Destroy(ps.gameObject, Lifetime);
         }
 
-        m_audioSource.PlayOneShot(m_boom);
+        AudioSource.PlayClipAtPoint(m_boom, transform.position);
     }
 
     private void FixedUpdate() {
@@ -87,6 +92,9 @@ public class Torpedo : Projectile {
             return;
         }
 
+        if (m_exploded) {
+            return;
+        }
         // Explodes on friendly subs too, but the team check below skips their damage.
         Explode();
 

@@ -101,16 +101,21 @@ public class JobTests {
         Engine.Run(1);
         Assert.NotEmpty(Drawn("line"));
         var camera = Camera.main;
-        Scene.Player.GetComponent<Health>().DealDamage(3);
+        var player = Scene.Player;
+        player.GetComponent<Health>().DealDamage(3);
         Engine.Frame();
         Assert.True(Scene.Player == null);
-        Assert.Single(Explosions());
+        var explosion = Explosions().Single();
         Assert.True(camera != null && camera.transform.parent == null);
         Engine.Frame();
         Assert.Empty(Drawn("line"));
         var handler = Engine.InPlay<InputHandler>().Single();
         var handled = (List<Submarine>)typeof(InputHandler).GetField("m_submarines", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
         Assert.Empty(handled);
+        var listeners = (System.Delegate)typeof(Submarine).GetField("OnSubmarineDestroyed", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.DoesNotContain(listeners.GetInvocationList(), listener => ReferenceEquals(listener.Target, player));
+        Engine.Run(10);
+        Assert.True(explosion.gameObject == null);
     }
 
     [Fact]
@@ -137,7 +142,7 @@ public class JobTests {
     public void AnEnemyInRangeIsTargetedThenLockedWithBeepsAndAReticle () {
         var targeting = Scene.Player.GetComponentInChildren<Targeting>();
         Engine.Frame();
-        Assert.Same(Scene.Enemies[1].GetComponent<Targetable>(), targeting.Target);
+        Assert.Same(Scene.Enemies[0].GetComponent<Targetable>(), targeting.Target);
         Assert.False(targeting.LockedOn);
         Assert.Equal(new[] { "beep beep" }, Engine.Sounds);
 
@@ -158,7 +163,7 @@ public class JobTests {
 
         Engine.Run(0.5f);
         Assert.True(targeting.LockedOn);
-        Assert.Equal(new[] { "beep beep", "beep" }, Engine.Sounds);
+        Assert.Equal(new[] { "beep beep", "beep" }, Engine.Sounds.Where(sound => sound.StartsWith("beep")));
         var locked = Drawn("texture").Single();
         Assert.Equal("locked reticle", locked.text);
         Assert.Equal(Screen.width * Targeting.ReticleSizeFromScreenWidth, locked.rect.width, 3);
@@ -168,12 +173,12 @@ public class JobTests {
     public void TargetingKeepsItsTargetWhileItStaysInRange () {
         var targeting = Scene.Player.GetComponentInChildren<Targeting>();
         Engine.Frame();
-        Scene.Enemies[0].transform.position = new Vector3(0, 0, 38);
-        Engine.Frame();
-        Assert.Same(Scene.Enemies[1].GetComponent<Targetable>(), targeting.Target);
-        Scene.Enemies[1].transform.position = new Vector3(0, 0, -90);
+        Scene.Enemies[1].transform.position = new Vector3(0, 0, 10);
         Engine.Frame();
         Assert.Same(Scene.Enemies[0].GetComponent<Targetable>(), targeting.Target);
+        Scene.Enemies[0].transform.position = new Vector3(0, 0, -90);
+        Engine.Frame();
+        Assert.Same(Scene.Enemies[1].GetComponent<Targetable>(), targeting.Target);
     }
 
     [Fact]

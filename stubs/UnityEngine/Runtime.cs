@@ -118,7 +118,14 @@ namespace UnityEngine {
 
     public class AudioSource : Component {
         public void PlayOneShot (AudioClip clip, float volumeScale = 1) {
-            Engine.Sounds.Add(clip.name);
+            Engine.s_sounding.Add(new KeyValuePair<AudioSource, string>(this, clip.name));
+        }
+
+        /// <summary>
+        /// Plays from no source in the scene, so nothing destroyed cuts it off.
+        /// </summary>
+        public static void PlayClipAtPoint (AudioClip clip, Vector3 position) {
+            Engine.s_sounding.Add(new KeyValuePair<AudioSource, string>(null, clip.name));
         }
     }
 
