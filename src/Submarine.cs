@@ -259,11 +259,11 @@ public class Submarine : MonoBehaviour {
 
             var toTarget = m_aiTarget != null ? m_aiTarget.transform.position - transform.position : m_aiWanderTarget - transform.position;
             float toTargetLeftAngle = Vector3.Angle(toTarget, myLeft);
-            float toTargetRightAndle = Vector3.Angle(toTarget, myRight);
-            float toTargetForwardAndle = Vector3.Angle(toTarget, myForward);
-            float toTargetBackAndle = Vector3.Angle(toTarget, myBack);
+            float toTargetRightAngle = Vector3.Angle(toTarget, myRight);
+            float toTargetForwardAngle = Vector3.Angle(toTarget, myForward);
+            float toTargetBackAngle = Vector3.Angle(toTarget, myBack);
 
-            AiSteerToPoint(toTarget, toTargetLeftAngle, toTargetRightAndle, toTargetForwardAndle, toTargetBackAndle);
+            AiSteerToPoint(toTarget, toTargetLeftAngle, toTargetRightAngle, toTargetForwardAngle, toTargetBackAngle);
 
             // Forward and back angles decide the chase: far off-axis means drive forward, head-on
             // means hold about 20 units, within ±15 squared units of slack.
@@ -274,15 +274,15 @@ public class Submarine : MonoBehaviour {
                 var margin = 15f;
                 var marginSquared = margin * margin;
 
-                if (toTargetForwardAndle > toTargetBackAndle) {
+                if (toTargetForwardAngle > toTargetBackAngle) {
                     m_aiZoneDebugColor = Color.white;
                     Control.AccelerationDirection = AccelerationDirection.Forward;
                     if (distanceToTargetSquared < marginSquared) {
                         m_aiZoneDebugColor = Color.green;
                         // When very close with the target not nearly behind, the sub turns away
                         // from it.
-                        if (toTargetBackAndle > 15) {
-                            if (toTargetLeftAngle < toTargetRightAndle) {
+                        if (toTargetBackAngle > 15) {
+                            if (toTargetLeftAngle < toTargetRightAngle) {
                                 m_aiZoneDebugColor = Color.yellow;
                                 Control.YawDirection = YawDirection.Right;
                             }
@@ -294,7 +294,7 @@ public class Submarine : MonoBehaviour {
                     }
                 }
                 else {
-                    if (toTargetLeftAngle < toTargetForwardAndle || toTargetRightAndle < toTargetForwardAndle) {
+                    if (toTargetLeftAngle < toTargetForwardAngle || toTargetRightAngle < toTargetForwardAngle) {
                         Control.AccelerationDirection = AccelerationDirection.Forward;
                     }
                     else {
@@ -337,14 +337,14 @@ public class Submarine : MonoBehaviour {
     /// Sets yaw, pitch, fire and forward drive toward toTarget; the caller may then override
     /// acceleration and yaw.
     /// </summary>
-    void AiSteerToPoint (Vector3 toTarget, float toTargetLeftAngle, float toTargetRightAndle, float toTargetForwardAndle, float toTargetBackAndle) {
-        if (toTargetForwardAndle < 10) {
+    void AiSteerToPoint (Vector3 toTarget, float toTargetLeftAngle, float toTargetRightAngle, float toTargetForwardAngle, float toTargetBackAngle) {
+        if (toTargetForwardAngle < 10) {
             Control.YawDirection = YawDirection.None;
         }
-        else if (Mathf.Abs(m_rotationalVelocity) > MaximumRotationalVelocity/2 && toTargetForwardAndle < 25) {
+        else if (Mathf.Abs(m_rotationalVelocity) > MaximumRotationalVelocity/2 && toTargetForwardAngle < 25) {
             Control.YawDirection = YawDirection.None;
         }
-        else if (toTargetLeftAngle < toTargetRightAndle) {
+        else if (toTargetLeftAngle < toTargetRightAngle) {
             Control.YawDirection = YawDirection.Left;
         }
         else {
@@ -364,7 +364,7 @@ public class Submarine : MonoBehaviour {
         Control.StrafeDirection = StrafeDirection.None;
 
         // Fires when locked on or roughly facing the target with a small height difference.
-        Control.FirePressed = m_targeting.LockedOn || (toTargetForwardAndle < 35 && Mathf.Abs(toTarget.y) < 4);
+        Control.FirePressed = m_targeting.LockedOn || (toTargetForwardAngle < 35 && Mathf.Abs(toTarget.y) < 4);
 
         Control.AccelerationDirection = AccelerationDirection.Forward;
     }
