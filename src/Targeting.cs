@@ -41,7 +41,7 @@ public class Targeting : MonoBehaviour {
     }
 
     float DistanceSquaredToTarget (Targetable target) {
-        return ((target.transform.position - m_submarine.transform.position).sqrMagnitude);
+        return (target.transform.position - m_submarine.transform.position).sqrMagnitude;
     }
 
     public Targetable LockedTarget { get { return LockedOn ? Target : null; } }
@@ -62,15 +62,15 @@ public class Targeting : MonoBehaviour {
         }
         // Beeps only on the rising edge of having a target and of becoming locked.
         if (PlaySounds) {
-            var gothit = Target != null;
+            var hasTarget = Target != null;
             var locked = LockedOn;
-            if (gothit && !m_hadTarget) {
+            if (hasTarget && !m_hadTarget) {
                 m_audioSource.PlayOneShot(m_BeepBeep);
             }
             if (locked && !m_wasLocked) {
                 m_audioSource.PlayOneShot(m_Beep, 0.9f);
             }
-            m_hadTarget = gothit;
+            m_hadTarget = hasTarget;
             m_wasLocked = locked;
         }
     }
@@ -115,18 +115,17 @@ public class Targeting : MonoBehaviour {
                 var matrix = GUI.matrix;
                 GUIUtility.RotateAroundPivot(Time.time * ReticleRotationSpeed, p);
 
-                float extraSpeed = 1;
+                float sizeScale = 1;
 
                 if (!LockedOn) {
-                    float tmpVal = TimeToTarget - (Time.time - m_targetingBeginTime);
-                    // TimeToTarget - tmpVal equals elapsed time; at 0.5 s gradVal is 2, cubed 8,
-                    // so the reticle is 9 times larger and shrinks toward normal as lock nears.
-                    float gradVal = 1 / (TimeToTarget - tmpVal);
-                    gradVal = gradVal * gradVal * gradVal;
-                    extraSpeed += gradVal;
+                    // At 0.5 s of locking extraScale is 2, cubed 8, so the reticle is 9 times
+                    // larger and shrinks toward normal as lock nears.
+                    float extraScale = 1 / (Time.time - m_targetingBeginTime);
+                    extraScale = extraScale * extraScale * extraScale;
+                    sizeScale += extraScale;
                 }
 
-                var reticleSize = Screen.width * ReticleSizeFromScreenWidth * extraSpeed;
+                var reticleSize = Screen.width * ReticleSizeFromScreenWidth * sizeScale;
                 var rp = reticleSize / 2;
                 GUI.DrawTexture(new Rect(p.x - rp, p.y - rp, reticleSize, reticleSize), texture);
 
