@@ -22,7 +22,7 @@ public class PlayZone : MonoBehaviour {
         for (int i = 0; i < 100; ++i) {
             var randomDirection = UnityEngine.Random.onUnitSphere;
             var randomDistance = UnityEngine.Random.Range(minRadius, maxRadius);
-            var candidate = from + randomDirection * (randomDistance);
+            var candidate = from + randomDirection * randomDistance;
             var isClear = true;
             // Points outside the collider bounds are pulled onto them, so results stay inside the
             // zone.
@@ -33,8 +33,8 @@ public class PlayZone : MonoBehaviour {
             // ignored.
             var hits = Physics.SphereCastAll(candidate, clearRadius, Vector3.up, 0.1f);
             foreach (var hit in hits) {
-                var gameObject = hit.collider.GetUltimateParent().GetComponent<Submarine>();
-                if (gameObject != null) {
+                var submarine = hit.collider.GetUltimateParent().GetComponent<Submarine>();
+                if (submarine != null) {
                     isClear = false;
                     break;
                 }
