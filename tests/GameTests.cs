@@ -9,8 +9,8 @@ using Xunit;
 /// <summary>
 /// Each test loads the example's scene, holds keys and runs frames through the stand-in's loop.
 /// </summary>
-public class JobTests {
-    public JobTests () {
+public class GameTests {
+    public GameTests () {
         Scene.Load();
     }
 
